@@ -66,7 +66,7 @@ public class GameLogic : Singleton<GameLogic>
 
         // Sorted by playerIndex so players[0] and players[1] are stable; Heartbeat and
         // MusicManager index exactly these two.
-        players = FindObjectsOfType<CharacterLogic>().OrderBy(x => x.playerIndex).ToArray();
+        players = UnityEngine.Object.FindObjectsOfType<CharacterLogic>().OrderBy(x => x.playerIndex).ToArray();
     }
 
     /// <summary>
@@ -206,7 +206,7 @@ public class GameLogic : Singleton<GameLogic>
             // Impact effect spawns at the players' mean position.
             pos /= players.Length;
 
-            GameObject go = Instantiate(impactPlayers, pos, Quaternion.identity);
+            GameObject go = UnityEngine.Object.Instantiate(impactPlayers, pos, Quaternion.identity);
 
             Debug.Log("SURVIVE");
 
