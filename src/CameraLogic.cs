@@ -34,6 +34,7 @@ public class CameraLogic : MonoBehaviour {
     void Start () {
         Singleton<GameLogic>.instance.OnHeartbeat += OnHeartbeat;
         Singleton<GameLogic>.instance.OnHeartbeatDeath += DeathFade;
+        Singleton<GameLogic>.instance.OnHeartbeatSurvive += SuccessFade;
 
         camera = GetComponent<Camera>();
         vignette = GetComponent<VignetteAndChromaticAberration>();
@@ -77,7 +78,7 @@ public class CameraLogic : MonoBehaviour {
         if (deathFade != null)
             StopCoroutine(deathFade);
 
-        deathFade = StartCoroutine(OnLightFade());
+        deathFade = StartCoroutine(OnDarkFade());
     }
 
     IEnumerator OnDarkFade () {

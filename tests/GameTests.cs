@@ -425,6 +425,36 @@ public class CameraTests {
     }
 }
 
+public class CameraFadeTests {
+    static float Tonemapping () {
+        return Camera.main.GetComponent<TonemappingColorGrading>().colorGrading.basics.value;
+    }
+
+    [Fact]
+    public void ADeathFadesInFromDark () {
+        GameLogic _logic = Play.Level();
+        Scenes.Touch();
+        _logic.ChangeStage(GameLogic.Stage.GAME);
+        Play.Beat();
+        Assert.InRange(Tonemapping(), 0, 0.05f);
+        Scenes.Run(1.5f);
+        Assert.InRange(Tonemapping(), 0.45f, 0.55f);
+        Scenes.Run(1.6f);
+        Assert.Equal(1, Tonemapping());
+    }
+
+    [Fact]
+    public void ASurvivedBeatFadesDownFromBright () {
+        Play.Level();
+        Play.Beat();
+        Assert.InRange(Tonemapping(), 10.9f, 11);
+        Scenes.Run(1.5f);
+        Assert.InRange(Tonemapping(), 5.5f, 6.5f);
+        Scenes.Run(1.6f);
+        Assert.Equal(1, Tonemapping());
+    }
+}
+
 public class MusicTests {
     static EventInstance Impact () {
         return RuntimeManager.instances.Single(x => x.path == MusicManager.IMPACT_ALIVE || x.path == MusicManager.IMPACT_DIE);
