@@ -22,10 +22,6 @@ namespace UnityEngine {
             return (Object)MemberwiseClone();
         }
 
-        public override string ToString () {
-            return name;
-        }
-
         public static T Instantiate<T> (T _original) where T : Object {
             Transform _transform = ((GameObject)(Object)_original).transform;
             return Instantiate(_original, _transform.position, _transform.rotation);
