@@ -90,37 +90,39 @@ public class HeartbeatHandlerTests {
 }
 
 public class HeartbeatOutcomeTests {
-    [Fact]
-    public void PlayersGrippingEachOtherInGameSurviveWithAnImpact () {
+    /// <summary>
+    /// Starts GAME in the level, lets _setUp place and grip the players, and counts the survive
+    /// and death events of the next beat.
+    /// </summary>
+    static (int, int) BeatInGame (System.Action _setUp) {
         GameLogic _logic = Play.Level();
         Scenes.Touch();
         _logic.ChangeStage(GameLogic.Stage.GAME);
-        Scenes.Grab(0, true);
-        Scenes.Grab(1, true);
-        Scenes.players[1].transform.position = new Vector3(0.5f, 0, 2);
+        _setUp();
         int _survived = 0, _died = 0;
         _logic.OnHeartbeatSurvive += () => _survived++;
         _logic.OnHeartbeatDeath += () => _died++;
         Play.Beat();
+        return (_survived, _died);
+    }
 
-        Assert.Equal((1, 0), (_survived, _died));
+    [Fact]
+    public void PlayersGrippingEachOtherInGameSurviveWithAnImpact () {
+        Assert.Equal((1, 0), BeatInGame(() => {
+            Scenes.Grab(0, true);
+            Scenes.Grab(1, true);
+            Scenes.players[1].transform.position = new Vector3(0.5f, 0, 2);
+        }));
         GameObject _impact = GameObject.Find("VFX_Impact_Players(Clone)");
         Assert.Equal(new Vector3(0, 0, 1), _impact.transform.position);
     }
 
     [Fact]
     public void OtherwiseBothRespawnDropTheirGripsAndAreFrozen () {
-        GameLogic _logic = Play.Level();
-        Scenes.Touch();
-        _logic.ChangeStage(GameLogic.Stage.GAME);
-        Scenes.Grab(1, true);
-        Scenes.players[0].transform.position = new Vector3(10, 0, 10);
-        int _survived = 0, _died = 0;
-        _logic.OnHeartbeatSurvive += () => _survived++;
-        _logic.OnHeartbeatDeath += () => _died++;
-        Play.Beat();
-
-        Assert.Equal((0, 1), (_survived, _died));
+        Assert.Equal((0, 1), BeatInGame(() => {
+            Scenes.Grab(1, true);
+            Scenes.players[0].transform.position = new Vector3(10, 0, 10);
+        }));
         Assert.Null(Scenes.players[1].gripper.grippingObject);
         Assert.False(Scenes.players[0].GetComponent<Grippable>().isBeingGrabbed);
         foreach (CharacterLogic _player in Scenes.players)
