@@ -151,7 +151,7 @@ public class GameLogic : Singleton<GameLogic>
     int eventIndex = 0;
     public override void Update() {
         // At most one group fires per frame, so groups that fall due in the same frame run over
-        // consecutive frames.
+        // consecutive frames; groups still left when the beat ends fire before the index resets.
         if(eventIndex < heartbeatEvents.Count) {
             if(heartbeatEvents[eventIndex].Key <= timer.time) {
                 foreach (KeyValuePair<OnHeartbeatEventHandler, bool> handlerPair in heartbeatEvents[eventIndex].Value) {
@@ -162,6 +162,11 @@ public class GameLogic : Singleton<GameLogic>
         }
 
         if(timer.Tick(Time.deltaTime)) {
+            for (; eventIndex < heartbeatEvents.Count && heartbeatEvents[eventIndex].Key <= timer.duration; eventIndex++) {
+                foreach (KeyValuePair<OnHeartbeatEventHandler, bool> handlerPair in heartbeatEvents[eventIndex].Value) {
+                    handlerPair.Key();
+                }
+            }
             eventIndex = 0;
             Heartbeat();
             if(OnTutorialEnd != null) {

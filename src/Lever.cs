@@ -94,9 +94,9 @@ public class Lever : MonoBehaviour
         spring.spring = 1;
         joint.spring = spring;
 
-        // Only the first grabber starts the sound, so a second grab doesn't create another
-        // instance.
-        if (_grabCounter == 1) {
+        // Only the first grabber starts the sound, and only while none is playing, so a second
+        // grab or a grab before the lever rests doesn't create another instance.
+        if (_grabCounter == 1 && leverTrack == null) {
             leverTrack = FMODUnity.RuntimeManager.CreateInstance(LEVER_EVENT);
 
             var attributes = FMODUnity.RuntimeUtils.To3DAttributes(transform);
@@ -104,7 +104,7 @@ public class Lever : MonoBehaviour
 
             leverTrack.start();
 
-            prevXAxis = transform.eulerAngles.x;
+            prevXAxis = joint.angle;
         }
     }
 

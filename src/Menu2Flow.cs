@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 
 /// <summary>
-/// Second menu stage: shows the help canvas and, on the next heartbeat, moves to GAME, restarting
+/// Second menu stage: shows the help canvas and, on the next heartbeat, moves to GAME, or restarts
 /// if anyone is not gripping.
 /// </summary>
 public class Menu2Flow : GameLogic.ILogic {
@@ -39,6 +39,7 @@ public class Menu2Flow : GameLogic.ILogic {
         foreach(CharacterLogic logic in Singleton<GameLogic>.instance.players) {
             if (!logic.gripper.isGripping) {
                 SingletonManager.RestartGame();
+                return;
             }
         }
 
@@ -55,7 +56,7 @@ public class Menu2Flow : GameLogic.ILogic {
         while (!_timer.Tick(Time.deltaTime)) {
             for (int i = 0; i < origAlpha.Length; i++) {
                 Color c = images[i].color;
-                c.a = Mathf.Lerp(0, 1, _timer.GetProgression());
+                c.a = Mathf.Lerp(0, origAlpha[i], _timer.GetProgression());
                 images[i].color = c;
             }
 
@@ -73,7 +74,7 @@ public class Menu2Flow : GameLogic.ILogic {
         while (!_timer.Tick(Time.deltaTime)) {
             for (int i = 0; i < origAlpha.Length; i++) {
                 Color c = images[i].color;
-                c.a = Mathf.Lerp(1, 0, _timer.GetProgression());
+                c.a = Mathf.Lerp(origAlpha[i], 0, _timer.GetProgression());
                 images[i].color = c;
             }
 

@@ -50,9 +50,12 @@ public class HeartbeatHandlerTests {
         GameLogic _logic = Play.Level();
         List<float> _times = new List<float>();
         _logic.RegisterHeartbeatHandler(2, () => _times.Add(_logic.timer.time), true);
+        int _atEnd = 0;
+        _logic.RegisterHeartbeatHandler(_logic.timer.duration, () => _atEnd++, false);
         Play.Beat();
         Play.Beat();
         Assert.Equal(2, _times.Count);
+        Assert.Equal(2, _atEnd);
         Assert.All(_times, x => Assert.InRange(x, 2, 2.05f));
     }
 
@@ -202,6 +205,7 @@ public class Menu2Tests {
         Scenes.Grab(0, true);
         Play.Beat();
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(GameLogic.Stage.MENU2, _logic.stage);
     }
 }
 

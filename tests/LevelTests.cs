@@ -67,6 +67,8 @@ public class LeverTests {
         Level.Pull(Scenes.lever, -40, true);
         Assert.Equal(0, _rests);
         Scenes.lever.GetComponent<Grippable>().GotReleased(Scenes.players[0]);
+        Scenes.lever.GetComponent<Grippable>().GetGrabbed(Scenes.players[0]);
+        Scenes.lever.GetComponent<Grippable>().GotReleased(Scenes.players[0]);
         Assert.Equal(100, Scenes.lever.GetComponent<HingeJoint>().spring.spring);
         Play.Frame();
         Assert.Equal(1, _rests);
