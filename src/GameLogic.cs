@@ -64,8 +64,8 @@ public class GameLogic : Singleton<GameLogic>
 
         impactPlayers = Resources.Load("VFX/VFX_Impact_Players") as GameObject;
 
-        // Sorted by playerIndex so players[0] and players[1] are stable; Heartbeat and
-        // MusicManager index exactly these two.
+        // Sorted by playerIndex so players[0] and players[1] are stable; MusicManager
+        // indexes exactly these two.
         players = UnityEngine.Object.FindObjectsOfType<CharacterLogic>().OrderBy(x => x.playerIndex).ToArray();
     }
 
@@ -191,8 +191,6 @@ public class GameLogic : Singleton<GameLogic>
     /// always counts as survived.
     /// </summary>
     void Heartbeat() {
-        float distance = (players[0].transform.position - players[1].transform.position).sqrMagnitude;
-
         bool bothGripping = true;
 
         for (int i = 0; i < players.Length; i++) {
@@ -211,7 +209,7 @@ public class GameLogic : Singleton<GameLogic>
             // Impact effect spawns at the players' mean position.
             pos /= players.Length;
 
-            GameObject go = UnityEngine.Object.Instantiate(impactPlayers, pos, Quaternion.identity);
+            UnityEngine.Object.Instantiate(impactPlayers, pos, Quaternion.identity);
 
             Debug.Log("SURVIVE");
 

@@ -20,7 +20,7 @@ public class Menu2Flow : GameLogic.ILogic {
         Singleton<GameLogic>.instance.OnHeartbeat += Heartbeat;
 
         helpCanvasPrefab = Resources.Load("HelpCanvas") as GameObject;
-        helpCanvas = GameObject.Instantiate(helpCanvasPrefab) as GameObject;
+        helpCanvas = GameObject.Instantiate(helpCanvasPrefab);
 
         canvas = helpCanvas.GetComponent<Canvas>();
 
