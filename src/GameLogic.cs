@@ -95,9 +95,9 @@ public class GameLogic : Singleton<GameLogic>
     public void UnregisterHeartbeatHandler(OnHeartbeatEventHandler _handler) {
         // Removes the handler only from the first time group that holds it; a handler registered
         // at several times stays in the others.
-        KeyValuePair<float, List<KeyValuePair<OnHeartbeatEventHandler, bool>>> temp = heartbeatEvents.Find(x => x.Value.Find(y => y.Key == _handler).Key != null);
-        if (temp.Value != null) {
-            temp.Value.RemoveAll(x => x.Key == _handler);
+        KeyValuePair<float, List<KeyValuePair<OnHeartbeatEventHandler, bool>>> group = heartbeatEvents.Find(x => x.Value.Find(y => y.Key == _handler).Key != null);
+        if (group.Value != null) {
+            group.Value.RemoveAll(x => x.Key == _handler);
         }
     }
 

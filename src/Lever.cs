@@ -37,7 +37,7 @@ public class Lever : MonoBehaviour
         }
     }
 
-    float prevXAxis;
+    float prevAngle;
 
     void Start() {
         grippable = GetComponent<Grippable>();
@@ -52,16 +52,16 @@ public class Lever : MonoBehaviour
         // the lever rests.
         if (leverTrack != null) {
             // Angle change per frame scaled to 0..1: 5 degrees or more gives full "Movement".
-            float delta = Mathf.Clamp01(Mathf.Abs(prevXAxis - joint.angle) / 5f);
+            float delta = Mathf.Clamp01(Mathf.Abs(prevAngle - joint.angle) / 5f);
             leverTrack.setParameterValue("Movement", delta);
-            prevXAxis = joint.angle;
+            prevAngle = joint.angle;
             // Back within 10 degrees of the lower limit with nobody holding it counts as rest,
             // ending the sound.
-            if (prevXAxis <= joint.limits.min + 10f && !grippable.isBeingGrabbed) {
+            if (prevAngle <= joint.limits.min + 10f && !grippable.isBeingGrabbed) {
                 StopSound();
             }
 
-            if (prevXAxis >= joint.limits.max - 20f && grippable.isBeingGrabbed) {
+            if (prevAngle >= joint.limits.max - 20f && grippable.isBeingGrabbed) {
                 activated = true;
             } else {
                 activated = false;
@@ -104,7 +104,7 @@ public class Lever : MonoBehaviour
 
             leverTrack.start();
 
-            prevXAxis = joint.angle;
+            prevAngle = joint.angle;
         }
     }
 
